@@ -1,0 +1,12 @@
+namespace Common.Account
+{
+    public class AccountMenuItems : Window
+    {
+        public void LogOut()
+        {
+            VoxelAccount.LogOut();
+            Quit();
+            AccountMenu.TryUpdateMenu(windowsController);
+        }
+    }
+}

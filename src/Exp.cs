@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public class Exp
+{
+    public int value;
+    int required;
+    public int level = 1;
+    float multiplier;
+
+    public Exp(int value)
+    {
+        this.value = value;
+        multiplier = 1.04f;
+        Update();
+    }
+
+    public float Progress => (float)value / required;
+
+    public bool Add(int value)
+    {
+        this.value += value;
+
+        // An exact hit on required does not level up here, but Update would count it.
+        if (this.value > required)
+        {
+            Update();
+            return true;
+        }
+
+        return false;
+    }
+
+    void Update()
+    {
+        // Each level needs 4% more than the one before, e.g. 2080, then 2163. value keeps only the
+        // remainder, and the level is capped at 200.
+        for (int i = level; i < 200; i++)
+        {
+            required = (int)(2000f * multiplier);
+
+            if (value < required)
+                break;
+
+            value -= required;
+            multiplier *= 1.04f;
+            level++;
+        }
+    }
+
+    public static Exp Get() => new Exp(global::Progress.Exp);
+
+    public override string ToString() => $"Level: {level}\t\tProgress: {Progress}";
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives pointer input, such as drags that rotate the showcased car.
+/// </summary>
+public interface IInputController
+{
+    void Point(Pointer pointer);
+}

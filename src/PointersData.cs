@@ -1,0 +1,4 @@
+public class PointersData {
+    public readonly Pointer[] pointers;
+    public readonly int pointersAmount;
+}

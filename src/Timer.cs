@@ -1,0 +1,79 @@
+using UnityEngine;
+
+public class Timer : MonoBehaviour
+{
+    [Header("State")]
+    [SerializeField] float time;
+
+    bool stop = true;
+    Clock clock;
+
+    private void Awake() => clock = new Clock();
+
+    void FixedUpdate()
+    {
+        if (stop) return;
+        // Adds one 0.02 s step per physics tick. Rounding to milliseconds stops float drift from
+        // building up.
+        time = Mathf.Round((time + 0.02f)*1000)/1000;
+    }
+
+    public void Launch() => stop = false;
+    public void Stop() => stop = true;
+
+    public void AddTime(float value) => time += value;
+    public void AddScore(int value) => time += ConvertScoreToSeconds(value);
+    /// <summary>
+    /// Score is 90% of the time in milliseconds, e.g. 60 s gives 54000.
+    /// </summary>
+    public int GetScore() => Mathf.RoundToInt(time * 1000 * 0.9f);
+
+    public static string ConvertScoreToMinutes(int score)
+    {
+        return ConvertSecondsToMinutes(ConvertScoreToSeconds(score));
+    }
+    public static float ConvertScoreToSeconds(int score)
+    {
+        // Inverse of GetScore, rounded to hundredths, e.g. 54000 gives 60.00 s.
+        float time = score * (1 + 1f/9) / 1000;
+        return Mathf.Round(time * 100) / 100;
+    }
+
+    public static string ConvertSecondsToMinutes(float time)
+    {
+        return new Clock(time).ToString();
+    }
+
+    public float GetTimeInSeconds() => time;
+    public Clock GetTimeInMinutes() { clock.Update(time); return clock; }
+
+    public class Clock
+    {
+        public int milliseconds;
+        public int seconds;
+        public int minutes;
+
+        public Clock() { }
+        public Clock(float time) => Update(time);
+        public Clock(int milliseconds, int seconds, int minutes)
+        {
+            this.milliseconds = milliseconds;
+            this.seconds = seconds;
+            this.minutes = minutes;
+        }
+
+        public float ToNumber() => minutes*60 + seconds + milliseconds * 0.01f;
+
+        public void Update(float time)
+        {
+            int intTime = (int)time;
+            minutes = intTime / 60;
+            seconds = intTime % 60;
+            // Despite the name, this holds hundredths of a second, e.g. 75.46 gives 01:15.46.
+            milliseconds = Mathf.RoundToInt((time - intTime) * 100);
+        }
+        public override string ToString() => $"{NumToStr(minutes)}:{NumToStr(seconds)}.{NumToStr(milliseconds)}";
+
+        private string NumToStr(int num) => (num < 10 ? "0" : "") + num;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace UnityOnly {
+    /// <summary>
+    /// Holds no members; only its presence as a component matters.
+    /// </summary>
+    public class MapTimeAssigner : MonoBehaviour {
+    }
+}
