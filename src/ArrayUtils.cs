@@ -56,6 +56,11 @@ public static class ArrayUtils {
         return default;
     }
 
+    /// <summary>
+    /// The index step places away from id, wrapping round, e.g. step 1 from the last gives 0.
+    /// </summary>
+    public static int AdjustId<T>(this T[] array, int id, int step) => ((id + step) % array.Length + array.Length) % array.Length;
+
     #region Modify
 
     public static T[] Add<T>(this T[] array, T item) {

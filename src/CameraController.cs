@@ -185,7 +185,7 @@ public class CameraController : MonoBehaviour
         enabled = true;
         Camera.enabled = true;
 
-        if (Preference.camera == Preference.Camera.Tail) {
+        if (Preference.camera == Preference.Camera.Behind) {
             camera = new DelayedTailing(this, car);
         } else {
             camera = new Tailing(this, car);

@@ -216,7 +216,7 @@ public class Ghost : MonoBehaviour {
   byte updateDelaysAmount = 1;
 
   void Awake() {
-    if (Info.freeRide || Preference.carGhost == Preference.CarGhost.None) {
+    if (Info.freeRide || Preference.carGhost == Preference.CarGhost.Disabled) {
       return;
     }
     float multiplier = 0.7777778f;
@@ -285,7 +285,7 @@ public class Ghost : MonoBehaviour {
   float lastWheelsXAngle = -90;
 
   public void Play() {
-    if (Info.freeRide || Preference.carGhost == Preference.CarGhost.None) {
+    if (Info.freeRide || Preference.carGhost == Preference.CarGhost.Disabled) {
       return;
     }
     bool buildInGhost = GetBuildInGhost();

@@ -1,4 +1,4 @@
-internal enum SceneName
+public enum SceneName
 {
     Editor = -1,
     Menu,
@@ -12,7 +12,7 @@ public static class Library
 {
     public static Car car;
     internal static Controller controller;
-    public static UI ui;
+    public static UI.UI ui;
     internal static Stock stock;
     public static SoundController sound;
 }

@@ -13,6 +13,7 @@ public class Motor
     {
         NaturallyAspirated,
         Turbo,
+        None,
     }
 
     public class Sound

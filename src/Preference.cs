@@ -87,6 +87,7 @@ public static class Preference
         LoadRecord();
 
         blur = Storage.Get(ByteCell.Blur, Blur.Weak);
+        brakingAssistance = (BrakingAssistance)Storage.Get(ByteCell.BrakingAssistance);
         camera = (Camera)Storage.Get(ByteCell.Camera);
         carGhost = Storage.Get(ByteCell.CarGhost, CarGhost.Silver);
         // A missing stored value falls back to the default given here. Camera and measureUnit have

@@ -46,7 +46,7 @@ public static class Progress
             return;
 
         AddDailyRewards(updateText);
-        Storage.Set(StringCell.LastPlayed, date);
+        Storage.Set(StringCell.LastPlayed, AppController.Date);
     }
 
     public static void CreateProfile()

@@ -1,5 +1,4 @@
 using GoogleMobileAds.Api;
-using GoogleMobileAds.Common;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -10,7 +10,7 @@ public static class Region
 
     public static void SetMeasure()
     {
-        if (Preference.measureUnit == Preference.MeasureUnit.KMpH)
+        if (Preference.measureUnit == Preference.MeasureUnit.KM)
         {
             measureMultpilier = 1;
             measureName = " KM/h";

@@ -1,5 +1,3 @@
-using GameUI;
-
 namespace MainMenu
 {
     public class Camera : Option

@@ -1,5 +1,4 @@
 using InputUI;
-using Stock;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

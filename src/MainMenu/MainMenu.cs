@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Common.Account;
 using Common.Server;
 using Common.Server.Web;
-using Stock;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -257,8 +256,8 @@ namespace MainMenu
             // The garage return is overridden to continue to the ghost window or to loading
             // instead of popping back; returning false keeps the stack.
             GetLastWindow<Window>().onReturn = () => {
-                // The ghost window is offered only in campaign with a setting at or above NextTry.
-                if (mapSelectionGoal == MapSelectionGoal.Camapign && Preference.carGhost >= Preference.CarGhost.NextTry) {
+                // The ghost window is offered only in campaign with a setting at or above Your.
+                if (mapSelectionGoal == MapSelectionGoal.Camapign && Preference.carGhost >= Preference.CarGhost.Your) {
                     GetGameplay().ShowCarGhostWindow();
                     GetLastWindow<Window>().onReturn = () => {
                         ShowMapTypeSelectionCompleted();

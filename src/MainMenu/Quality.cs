@@ -29,7 +29,7 @@ namespace MainMenu
             QualitySettings.resolutionScalingFixedDPIFactor = ScreenResolution.Factor;
         }
 
-        public static void SetCameraFarClipPlane(Camera camera)
+        public static void SetCameraFarClipPlane(UnityEngine.Camera camera)
         {
             int qualitySettings = Value;
 

@@ -91,7 +91,7 @@ namespace MainMenu.GarageWindow
             maxSpeedText.text = Region.GetMeasure(carInfo.maxSpeed);
             // Rounds to one decimal, so 6.47 is shown as "6.5 s".
             accelerationText.text = (Mathf.Round(Region.DivideValue(carInfo.acceleration) * 10) / 10f) + " s";
-            var motor = (carInfo.motor == Motor.None) ? "N/A" : carInfo.motor.ToString();
+            var motor = (carInfo.motor == Motor.Type.None) ? "N/A" : carInfo.motor.ToString();
             motorText.text = motor;
             // Drops the underscore, so _4WD is shown as 4WD.
             drivetrainText.text = carInfo.drivetrain.ToString().Replace("_", "");
