@@ -43,6 +43,15 @@ public class AppController : MonoBehaviour
     void Start()
     {
         VoxelAccount.TrySignIn();
+        StartCoroutine(SearchGamepad());
+
+        // The store sells the buyable skins by name and all skins at once.
+        var products = new System.Collections.Generic.List<string> { "unlockallskins" };
+        foreach (CarInfo car in Library.stock.cars)
+            for (int skinId = 0; skinId < car.skins.Length; skinId++)
+                if (Progress.IsSkinBuyable(skinId))
+                    products.Add(car.skins[skinId].Name);
+        AppShop.Initialize(products.ToArray());
     }
 
     void OnApplicationQuit()

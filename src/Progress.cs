@@ -126,6 +126,36 @@ public static class Progress
 
     static void Upload(int recordVersion, string progress, Action onSuccess, Action onFail)
     {
+        ServerHelper.CreateConnection(new Common.Server.Web.Request
+        {
+            onComplete = response =>
+            {
+                // The server answers the record's new version.
+                Storage.Set(IntCell.RecordVersion, response.Int);
+                onSuccess?.Invoke();
+            },
+            onFail = onFail
+        }, "setRecord", ServerHelper.GetUserId(),
+            new Common.Server.Web.WebServer.Argument(ServerHelper.User.record_version, recordVersion),
+            new Common.Server.Web.WebServer.Argument(ServerHelper.User.record, progress));
+    }
+
+    /// <summary>
+    /// Asks the server for the account's record. Once progress is online a newer one is taken;
+    /// before that the menu offers the server's record, if it holds one, in LoadSaveDialog.
+    /// </summary>
+    public static void Download()
+    {
+        ServerHelper.CreateConnection(new Common.Server.Web.Request
+        {
+            onComplete = response =>
+            {
+                if (Storage.Get(BoolCell.OnlineProgress))
+                    LoadRecordFromServer(response.Parser);
+                else if (response.Int > 0)
+                    UnityEngine.Object.FindObjectOfType<MainMenu.MainMenu>()?.ShowLoadSaveDialog(response.Parser);
+            }
+        }, "getRecord", ServerHelper.GetUserId());
     }
 
     public static bool GetRewards(int level, out List<LevelReward> rewards)

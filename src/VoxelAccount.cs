@@ -17,6 +17,7 @@ public static class VoxelAccount {
         WriteData(email, nick);
         local = localAccount;
         Save(password);
+        Progress.Download();
     }
 
     public static void TrySignIn() {

@@ -65,6 +65,7 @@ namespace MainMenu
         public GameObject garageWindow;
         public GraphicSettings graphicWindow;
         public GameObject loginWindow;
+        public GameObject loadSaveDialogWindow;
         public GameObject shopWindow;
         public GameObject signInWindow;
         [Header("Time Record")]
@@ -431,6 +432,10 @@ namespace MainMenu
             windowsController.Create<Account>(accountWindow)
                 .ShowAccount(mapEnd, Exp.Get());
         }
+        #endregion
+
+        #region LoadSaveDialog
+        public void ShowLoadSaveDialog(Parser parser) => windowsController.Create<LoadSaveDialog>(loadSaveDialogWindow).SetParser(parser);
         #endregion
 
         #region ConfirmDialog

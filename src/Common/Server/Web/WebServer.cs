@@ -65,7 +65,8 @@ namespace Common.Server.Web
                     Abort(InternetConnectionError);
                     yield break;
                 }
-                var location = "https://game-server.example/Develop";
+                // The address is a setting: GAME_SERVER_URL, else the game's server.
+                var location = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://game-server.example/Develop";
                 www = UnityWebRequest.Post($"{location}/{page}.php", form);
                 www.SendWebRequest();
                 var connectionTime = 0f;
