@@ -61,6 +61,9 @@ namespace UnityEngine
                     WakeTree(go);
         }
 
+        /// <summary>Every live object of the loaded scenes, in the order they were made.</summary>
+        public static IEnumerable<GameObject> SceneObjects => LiveObjects();
+
         internal static List<GameObject> LiveObjects() => objects.Where(go => !go.destroyed && !go.IsAsset).ToList();
 
         internal static void Register(GameObject go)
