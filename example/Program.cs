@@ -66,12 +66,12 @@ public static class Program
     {
         var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int dot = words[0].LastIndexOf('.');
-        var target = Find(words[0][..dot], out var type);
-        if (type == null)
-            throw new ArgumentException("Nothing active of type " + words[0][..dot]);
         var args = words.Skip(1).ToArray();
-        var method = type.GetMethods().First(m => m.Name == words[0][(dot + 1)..] && m.GetParameters().Length == args.Length);
-        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        var target = Find(words[0][..dot], words[0][(dot + 1)..], out var type);
+        var method = type?.GetMethods().FirstOrDefault(m => m.Name == words[0][(dot + 1)..] && m.GetParameters().Count(p => !p.IsOut) == args.Length)
+            ?? throw new ArgumentException($"Nothing active has {words[0]} with {args.Length} arguments");
+        int next = 0;
+        var values = method.GetParameters().Select(p => p.IsOut ? null : Convert(args[next++], p.ParameterType)).ToArray();
         var result = method.Invoke(method.IsStatic ? null : target, values);
         var outs = method.GetParameters().Where(p => p.IsOut).Select(p => Format(values[p.Position]));
         if (method.ReturnType != typeof(void) || outs.Any())
@@ -85,7 +85,7 @@ public static class Program
         var path = parts[0].Split('.');
         for (int n = path.Length - 1; n > 0; n--)
         {
-            var target = Find(string.Join(".", path.Take(n)), out var type);
+            var target = Find(string.Join(".", path.Take(n)), path[n], out var type);
             if (type == null)
                 continue;
             for (int i = n; i < path.Length; i++)
@@ -108,19 +108,18 @@ public static class Program
         throw new ArgumentException("No such member: " + parts[0]);
     }
 
-    static object Find(string typeName, out Type type)
+    /// <summary>The last active component of the type, else the type itself when it has a static member of that name.</summary>
+    static object Find(string typeName, string member, out Type type)
     {
         var candidates = types.Where(t => t.FullName == typeName || t.FullName.Replace('+', '.') == typeName || t.Name == typeName).ToList();
         var live = PlayerLoop.SceneObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Component>()).ToList();
         var match = live.LastOrDefault(c => candidates.Contains(c.GetType())) ?? live.LastOrDefault(c => candidates.Any(t => t.IsInstanceOfType(c)));
-        type = match?.GetType() ?? candidates.FirstOrDefault(t => !typeof(Component).IsAssignableFrom(t));
+        type = match?.GetType() ?? candidates.FirstOrDefault(t => t.GetMember(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Length > 0);
         return match;
     }
 
     static object Convert(string text, Type type)
     {
-        if (type.IsByRef)
-            return null;
         if (type == typeof(string))
             return text;
         if (type.IsEnum)
@@ -154,9 +153,14 @@ public static class Program
     /// <summary>Prints what the screen shows: the active UI elements under each root, with their texts and images.</summary>
     static void Show()
     {
-        Console.WriteLine($"[scene {Scene.current}, time scale {Time.timeScale}, cursor {(Cursor.visible ? "shown" : "hidden")}]");
+        var music = Object.FindObjectOfType<SoundController>()?.GetComponent<AudioSource>();
+        Console.WriteLine($"[scene {Scene.current}, time scale {Time.timeScale}, frame rate {Application.targetFrameRate}, quality {QualitySettings.level}, "
+            + $"music {(music != null && music.isPlaying ? music.clip.name : "off")}, input {(InputUI.EventController.locked ? "locked" : "unlocked")}, cursor {(Cursor.visible ? "shown" : "hidden")}]");
         foreach (var root in PlayerLoop.SceneObjects.Where(go => go.transform.parent == null && go.activeInHierarchy))
-            Show(root.transform, 0);
+            if (!(root.transform is RectTransform) && root.GetComponentInChildren<MeshRenderer>() is Renderer renderer)
+                Console.WriteLine($"{root.name} at {root.transform.position} facing {renderer.transform.eulerAngles.y:0} paint {renderer.sharedMaterials.FirstOrDefault()?.color}");
+            else
+                Show(root.transform, 0);
     }
 
     static void Show(Transform transform, int depth)

@@ -272,7 +272,7 @@ static class Scenes
         garage.drivetrainText = Label(t, "Drivetrain");
         Button(t, "Previous", garage, "Change", false);
         Button(t, "Next", garage, "Change", true);
-        var action = Button(t, "Action", garage, "ShowSkinSelectionWindow");
+        var action = Button(t, "Skins", garage, "ShowSkinSelectionWindow");
         garage.button = new MainMenu.GarageWindow.Button { text = action.GetComponentInChildren<Text>() };
         garage.selectButton = Button(t, "Select", garage, "SelectCar");
         garage.selectButton.SetActive(false);

@@ -23,6 +23,7 @@ namespace UnityEngine
                 if (pair.Key is Component from && !(from is Transform))
                     CopyFields(from, (Component)pair.Value, map, from.GetType().Assembly == typeof(Cloner).Assembly);
 
+            copy.name += "(Clone)";
             copy.transform.SetParent(parent, false);
             PlayerLoop.WakeTree(copy);
             return original is GameObject ? copy : (Object)map[original];

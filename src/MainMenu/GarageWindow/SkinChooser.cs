@@ -11,13 +11,13 @@ namespace MainMenu.GarageWindow
         public override void Change(bool next)
         {
             int skin = car.carInfo.skins.AdjustId(car.skinId, next.ToSign());
+            CreateSkin(skin);
 
             // The saved colour only belongs to the saved skin. Other skins start from the default
             // colour.
             if (skin == Preference.GetCarSkin(car.carName)) LoadCarColor();
             else SetDefaultCarColor();
 
-            CreateSkin(skin);
             SetAvailability();
         }               
        
