@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: plain kinematics, no physics engine. Each fixed step a Rigidbody
 // moves along its forward axis, driven by its WheelColliders' motor torque less their brake torque;
-// the steered wheels turn its heading. Box colliders stop it (sliding along their face) or trigger.
+// the steered wheels turn its heading. Box colliders stop it (it slides along their face, turned
+// along it) or trigger.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,6 +144,9 @@ namespace UnityEngine
                 hits.Add(collider);
             }
             transform.position = to;
+            // A body that meets a face turns along it.
+            if (hits.Count > 0 && body.velocity.magnitude > 0.01f)
+                transform.rotation = Quaternion.LookRotation(body.velocity * Math.Sign(speed), Vector3.up);
 
             foreach (var collider in hits)
                 Tell(body, collider, body.touching.Contains(collider) ? "OnCollisionStay" : "OnCollisionEnter", new Collision { collider = collider });
