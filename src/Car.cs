@@ -732,8 +732,8 @@ public class Car : MonoBehaviour
                 else
                 {
                     // The counter grows by 0.02 per step, so the brake toggles on or off every
-                    // sixth step.
-                    currentBrake += driftableCarSpeedRotation;
+                    // sixth step. Rounding to hundredths stops float drift from delaying it.
+                    currentBrake = Mathf.Round((currentBrake + driftableCarSpeedRotation) * 100) / 100;
                 }
             }
             else if (lastValue)
