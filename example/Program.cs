@@ -158,7 +158,15 @@ public static class Program
             + $"music {(music != null && music.isPlaying ? music.clip.name : "off")}, input {(InputUI.EventController.locked ? "locked" : "unlocked")}, cursor {(Cursor.visible ? "shown" : "hidden")}]");
         foreach (var root in PlayerLoop.SceneObjects.Where(go => go.transform.parent == null && go.activeInHierarchy))
             if (!(root.transform is RectTransform) && root.GetComponentInChildren<MeshRenderer>() is Renderer renderer)
+            {
                 Console.WriteLine($"{root.name} at {root.transform.position} facing {renderer.transform.eulerAngles.y:0} paint {renderer.sharedMaterials.FirstOrDefault()?.color}");
+                if (root.GetComponent<CarAudio>() is CarAudio audio && audio.sound != null)
+                {
+                    var light = root.GetComponent<CarLight>();
+                    string lights = light.brakeLights.IsKeywordEnabled("_EMISSION") ? "brake" : light.reverseLights.IsKeywordEnabled("_EMISSION") ? "reverse" : "off";
+                    Console.WriteLine($"  engine {audio.sound.type} gear {audio.sound.clipId + 1} pitch {audio.audioSource.pitch:0.00}, front wheels {root.GetComponentInChildren<WheelCollider>().steerAngle:0}°, lights {lights}");
+                }
+            }
             else
                 Show(root.transform, 0);
     }

@@ -360,6 +360,8 @@ static class Scenes
     static void Game()
     {
         var canvas = Canvas();
+        // The race steers with the axes, so the game scene's menu navigation starts switched off.
+        GameObject.Find("EventController").GetComponent<AxisInput>().enabled = false;
         var ui = Node("UI", null, false).Add<UI.UI>();
         ui.canvas = ui.windowsContainer = canvas;
         var hud = Node("HUD", canvas);

@@ -90,11 +90,10 @@ frames 1100
 input Vertical 0
 ";
 
-    public const string SignUpAnn = @"
-set SignInWindow.email.Text ann@example.com
+    public static string SignUp(string email, string nick) => $@"
 click SignInWindow.OpenSignUpWindow
-set SignUpWindow.nick.Text Ann
-set SignUpWindow.resetPasswordFields.email.Text {0}
+set SignUpWindow.nick.Text {nick}
+set SignUpWindow.resetPasswordFields.email.Text {email}
 set SignUpWindow.resetPasswordFields.password.Text secret1
 set SignUpWindow.resetPasswordFields.confirmPassword.Text secret1
 set SignUpWindow.resetPasswordFields.birthDate.Text 2001-02-03

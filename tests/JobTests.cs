@@ -169,7 +169,7 @@ set SignUpWindow.resetPasswordFields.birthDate.Text someday
 click SignUpWindow.SignUp
 show
 click SignUpWindow.Quit
-" + string.Format(Player.SignUpAnn, email) + @"
+" + Player.SignUp(email, "Ann") + @"
 click MainMenu.ShowAccountWindow False
 show
 quit
@@ -261,6 +261,29 @@ quit
     }
 
     [Fact]
+    public void ControlsFollowThePreference()
+    {
+        const string steer = "\nframes 3\ninput Horizontal 1\nframes 3\nshow\nquit\n";
+        Assert.Contains("front wheels 1°", player.Run(Player.Race(true).Replace("\nframes 3\n", steer)));
+        // A steering wheel turns the wheels as it is; the keyboard gets the car's steering help.
+        string output = player.Run("click MainMenu.ShowOptions\nclick MainMenu.ShowGameplayWindow\nclick Gameplay.ShowControlsWindow\nclick MainMenu.Control.Change 7\n"
+            + Player.Race(false).Replace("\nframes 3\n", steer));
+        Assert.Contains("front wheels 24°", Player.LastShow(output));
+    }
+
+    [Fact]
+    public void HighscoreTableListsTheBestTimesFirst()
+    {
+        string fast = "F" + Guid.NewGuid().ToString("N")[..6], slow = "S" + Guid.NewGuid().ToString("N")[..6];
+        const string send = "click Summary.End\nframes 150\nclick Account.Continue\nframes 3\n";
+        player.Run(Player.SignUp(Email(), fast) + Player.Race(true) + send + "quit\n");
+        var other = new Player(player.url);
+        string output = other.Run(Player.SignUp(Email(), slow) + Player.Race(true).Replace("input Vertical 1", "input Vertical 1\nframes 100\ninput Vertical 0\nframes 100\ninput Vertical 1")
+            + send + "click MainMenu.LoadHighscore\nframes 2\nshow\n");
+        Assert.Matches($"Name \"{fast}\"[\\s\\S]*colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"[0-9]+\"\\s+Time \"[0-9:.]+\"\\s+Name \"{slow}\"", Player.LastShow(output));
+    }
+
+    [Fact]
     public void GhostOfTheLastRaceRacesAlong()
     {
         player.Run(Player.Race(true) + "quit\n");
@@ -273,7 +296,7 @@ quit
     public void SignedInRaceSendsTheRecordAndProgress()
     {
         string email = Email();
-        player.Run(string.Format(Player.SignUpAnn, email) + "quit\n");
+        player.Run(Player.SignUp(email, "Ann") + "quit\n");
         string output = player.Run(Player.Race(true) + "click Summary.End\nframes 150\nclick Account.LoadHighscore\nframes 2\nshow\nquit\n");
         Assert.Matches("Row\\(Clone\\) colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"1\"\\s+Time \"00:1[0-9].[0-9]+\"\\s+Name \"Ann\"", Player.LastShow(output));
         Assert.Equal("1", player.Prefs()["IntCell.RecordVersion"]);
