@@ -38,7 +38,7 @@ static class Scenes
         events.Add<AxisInput>();
         Node("Cursor", null, false).Add<CursorController>();
         var blocker = Node("Blocker", canvas.transform);
-        blocker.Add<Image>();
+        blocker.Add<Image>().sprite = Assets.Sprite("blocker");
         On(blocker, EventTriggerType.PointerClick, blocker.Add<BlockerWindow>(), "Return");
         return canvas.transform;
     }

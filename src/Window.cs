@@ -3,7 +3,7 @@ using UnityEngine;
 
 public abstract class Window : MonoBehaviour {
     public enum Attribute {
-        None, Popup = 1, NonCancellable = 2, doNotEnableInteractable = 4, drawComponents = 8
+        None, Popup = 1, NonCancellable = 2, doNotEnableInteractable = Popup | 4, drawComponents = Popup | 8
     }
 
     [HideInInspector]

@@ -361,7 +361,8 @@ frames 200
 show
 ");
         string[] shows = output.Split("> show");
-        Assert.Contains("Status \"Loading 50%\"", shows[1]);
+        Assert.Matches("Blocker <blocker>\\s+AccountLoading\\(Clone\\) ==\\s+Status \"Loading 50%\"", shows[1]);
+        Assert.DoesNotContain("Blocker", shows[2]);
         Assert.Contains("Toast alpha 1.00", shows[2]);
         Assert.Contains("Wrong email or password", shows[2]);
         Assert.Contains("Toast alpha 0.00", shows[3]);

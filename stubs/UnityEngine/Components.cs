@@ -70,12 +70,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public int plays;
-        public bool Play()
-        {
-            plays++;
-            return true;
-        }
+        public bool Play() => true;
     }
 
     public class Camera : Behaviour

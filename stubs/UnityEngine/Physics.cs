@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         public bool isTrigger, enabled = true;
         public Rigidbody attachedRigidbody => GetComponentInParentRigidbody();
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool Contains(Vector3 point) => false;
         internal virtual Vector3 Normal(Vector3 from) => Vector3.zero;
 
@@ -40,7 +39,6 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.localScale));
 
         Vector3 Local(Vector3 point) => transform.InverseTransformPoint(point) - center;
 
@@ -83,7 +81,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics
