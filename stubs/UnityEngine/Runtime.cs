@@ -196,22 +196,23 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
-        static readonly Dictionary<string, Action> named = new Dictionary<string, Action>();
+        static readonly List<(string name, Action build)> named = new List<(string, Action)>();
 
         /// <summary>Host call: the builder of the next build index.</summary>
         public static void AddScene(string name, Action build) => scenes.Add((name, build));
 
         /// <summary>Host call: a scene that only loads by name.</summary>
-        public static void AddNamedScene(string name, Action build) => named[name] = build;
+        public static void AddNamedScene(string name, Action build) => named.Add((name, build));
 
-        internal static Action Builder(int index) => index >= 0 ? scenes[index].build : named.Values.ElementAt(-index - 2);
+        /// <summary>Build indices count from 0; scenes loaded only by name get -2, -3 and so on.</summary>
+        internal static Action Builder(int index) => index >= 0 ? scenes[index].build : named[-index - 2].build;
 
         public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => PlayerLoop.RequestLoad(index, mode);
 
         public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
             int index = scenes.FindIndex(s => s.name == name);
-            PlayerLoop.RequestLoad(index >= 0 ? index : -named.Keys.ToList().IndexOf(name) - 2, mode);
+            PlayerLoop.RequestLoad(index >= 0 ? index : -named.FindIndex(s => s.name == name) - 2, mode);
         }
     }
 }
