@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>Each job of the game, driven through the example as a player would.</summary>
@@ -121,12 +122,21 @@ click Shop.BuySkin
 show
 click Communique.Quit
 click SkinSelection.SetSkin
+click Shop.RestorePurchases
+set Application.platform IPhonePlayer
+click SkinSelection.SetSkin
+click Shop.RestorePurchases
+click SkinSelection.SetSkin
 set Application.internetReachability NotReachable
 click Shop.BuyAllSkins
 show
+quit
 ");
         Assert.Contains("Purchase failed. Reason: Payment Declined", output.Split("> show")[1]);
         Assert.Contains("No Internet connection", Player.LastShow(output));
+        // Restoring runs on Apple's platforms only.
+        Assert.Single(output.Split("RestorePurchases continuing: True")[1..]);
+        Assert.Equal("1", player.Prefs()["purchasesrestored"]);
     }
 
     [Fact]
@@ -279,8 +289,11 @@ quit
         player.Run(Player.SignUp(Email(), fast) + Player.Race(true) + send + "quit\n");
         var other = new Player(player.url);
         string output = other.Run(Player.SignUp(Email(), slow) + Player.Race(true).Replace("input Vertical 1", "input Vertical 1\nframes 100\ninput Vertical 0\nframes 100\ninput Vertical 1")
-            + send + "click MainMenu.LoadHighscore\nframes 2\nshow\n");
-        Assert.Matches($"Name \"{fast}\"[\\s\\S]*colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"[0-9]+\"\\s+Time \"[0-9:.]+\"\\s+Name \"{slow}\"", Player.LastShow(output));
+            + send + "click MainMenu.LoadHighscore\nframes 2\nshow\nclick MainMenu.Return\nset Info.mapSection 1\nclick MainMenu.LoadHighscore\nframes 2\nshow\n");
+        Assert.Matches($"Name \"{fast}\"[\\s\\S]*colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"[0-9]+\"\\s+Time \"[0-9:.]+\"\\s+Name \"{slow}\"", output.Split("> show")[1]);
+        // A section that nobody has raced: ten unfilled places, no toast.
+        Assert.Matches("Header \"Place  Time  Name\"\\s+" + string.Join("\\s+", Enumerable.Range(1, 10).Select(place => $"Place \"{place}\"")), Player.LastShow(output));
+        Assert.Contains("Toast alpha 0.00", Player.LastShow(output));
     }
 
     [Fact]
@@ -320,7 +333,10 @@ quit
     {
         string output = player.Run(@"
 click SignInWindow.Quit
-click MainMenu.ShowMapTypes 0
+frames 2
+input Submit 1
+frames 1
+input Submit 0
 frames 2
 input Horizontal 1
 frames 1

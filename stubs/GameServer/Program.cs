@@ -95,12 +95,12 @@ string Game(Func<string, string> field)
     return "\nUnknown action";
 }
 
-// Ten rows of place, score and nick, best first; unfilled places are empty.
+// Ten rows of place, score and nick, best first; an unfilled place has an empty score and nick.
 string Table(int mapId)
 {
     var rows = scores.Where(s => s.Key.map == mapId).OrderBy(s => s.Value).Take(10)
-        .Select((s, i) => $"{i + 1}\n{s.Value}\n{users.First(u => u.Id == s.Key.user).Nick}\n").ToList();
-    return string.Concat(rows) + string.Concat(Enumerable.Repeat("\n\n\n", 10 - rows.Count));
+        .Select(s => $"{s.Value}\n{users.First(u => u.Id == s.Key.user).Nick}").ToList();
+    return string.Concat(Enumerable.Range(0, 10).Select(i => $"{i + 1}\n{(i < rows.Count ? rows[i] : "\n")}\n"));
 }
 
 class User(int id, string email, string nick, string password, string birthDate)

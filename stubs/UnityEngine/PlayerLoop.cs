@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (not Unity API): the example host calls RunFrame once a frame.
 // A frame runs scene loads, Start, FixedUpdate with the physics step, Update, coroutines,
-// deferred destroys and the end of the frame.
+// deferred destroys, UI layout and the end of the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -203,6 +203,9 @@ namespace UnityEngine
                 _ => true
             });
             DestroyDue();
+            foreach (var grid in ActiveBehaviours().OfType<UI.GridLayoutGroup>())
+                if (grid.isActiveAndEnabled)
+                    grid.Rebuild();
             endOfFrame = Time.frameCount;
             Resume(c => c.waitingFor is WaitForEndOfFrame && c.resumeFrame <= Time.frameCount);
             endOfFrame = -1;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's store SDK (UnityEngine.Purchasing): a store that holds the configured
-// products and answers every purchase unpaid, unless a test's own call sets paymentsAccepted.
+// products and answers every purchase unpaid, unless a test's own call sets paymentsAccepted; its
+// Apple extension restores the purchases that this store completed as paid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,19 +83,30 @@ namespace UnityEngine.Purchasing
             listener.OnInitialized(store, store);
         }
 
-        class Store : IStoreController, IExtensionProvider
+        class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             readonly IStoreListener listener;
+            readonly List<Product> paid = new List<Product>();
             public ProductCollection products { get; } = new ProductCollection();
             public Store(IStoreListener listener) => this.listener = listener;
-            public T GetExtension<T>() where T : IStoreExtension => default;
+            public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default;
 
             public void InitiatePurchase(Product product)
             {
                 if (paymentsAccepted)
+                {
+                    paid.Add(product);
                     listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+                }
                 else
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+            }
+
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                foreach (var product in paid.Distinct().ToList())
+                    listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+                callback(true);
             }
         }
     }

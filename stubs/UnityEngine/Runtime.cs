@@ -86,7 +86,7 @@ namespace UnityEngine
     {
         public static int targetFrameRate = -1;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
         public static SystemLanguage systemLanguage =>
             System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName switch

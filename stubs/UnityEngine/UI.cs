@@ -40,7 +40,7 @@ namespace UnityEngine.UI
         public float matchWidthOrHeight = 1;
     }
 
-    /// <summary>Places its active children in cells at the end of each frame: rows when startAxis is Horizontal.</summary>
+    /// <summary>Places its active children in cells at the end of each frame, before end-of-frame coroutines: rows when startAxis is Horizontal.</summary>
     public class GridLayoutGroup : Behaviour
     {
         public enum Axis { Horizontal, Vertical }
@@ -48,7 +48,7 @@ namespace UnityEngine.UI
         public Axis startAxis;
         public int constraintCount = 3;
 
-        void Update()
+        internal void Rebuild()
         {
             var cells = transform.children.Where(c => c.gameObject.activeSelf).ToList();
             for (int i = 0; i < cells.Count; i++)
