@@ -23,10 +23,9 @@ public static class Program
         PlayerLoop.Build(Assets.Create);
         Scenes.Register();
         SceneManager.LoadScene(0);
-        // The stored account signs in during the first two frames; then the account menu control begins.
+        // The stored account signs in and the account menu control begins in the first two frames.
         PlayerLoop.RunFrame();
         PlayerLoop.RunFrame();
-        Object.FindObjectOfType<Common.Account.AccountMenu>().Begin(GameObject.Find("Canvas").transform);
 
         string line;
         while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)

@@ -143,6 +143,7 @@ static class Scenes
         Button(dialog.transform, "Keep local", dialog, "KeepLocalSave");
 
         var accountMenu = Node("AccountMenu", canvas).Add<AccountMenu>();
+        accountMenu.gameObject.Add<AccountMenuStart>();
         accountMenu.gameObject.Add<Image>();
         accountMenu.text = Label(accountMenu.transform, "Label");
         accountMenu.signInWindow = menu.signInWindow;
@@ -489,5 +490,18 @@ static class Scenes
         badge.Add<Image>();
         var viewer = Node("UIDataViewer", canvas.transform).Add<UnityOnly.UIDataViewer>();
         Label(viewer.transform, "Size");
+    }
+}
+
+/// <summary>
+/// Begins the menu scene's account menu control, as the player does at each load of the menu: in the
+/// second frame, once the stored account has signed in at the game's start.
+/// </summary>
+class AccountMenuStart : MonoBehaviour
+{
+    System.Collections.IEnumerator Start()
+    {
+        yield return null;
+        GetComponent<AccountMenu>().Begin(GameObject.Find("Canvas").transform);
     }
 }

@@ -141,8 +141,10 @@ public static class Progress
     }
 
     /// <summary>
-    /// Asks the server for the account's record. Once progress is online a newer one is taken;
-    /// before that the menu offers the server's record, if it holds one, in LoadSaveDialog.
+    /// Asks the server for the account's record. A desynchronised device synchronises with it when
+    /// progress is online or the record is not newer than the stored version (none, or this
+    /// device's last upload). Otherwise, once progress is online a newer one is taken; before that
+    /// the menu offers a newer one in LoadSaveDialog.
     /// </summary>
     public static void Download()
     {
@@ -150,9 +152,12 @@ public static class Progress
         {
             onComplete = response =>
             {
-                if (Storage.Get(BoolCell.OnlineProgress))
+                bool online = Storage.Get(BoolCell.OnlineProgress), newer = response.Int > Storage.Get(IntCell.RecordVersion);
+                if (Desynchronization && (online || !newer))
+                    Synchronize(response.Parser);
+                else if (online)
                     LoadRecordFromServer(response.Parser);
-                else if (response.Int > 0)
+                else if (newer)
                     UnityEngine.Object.FindObjectOfType<MainMenu.MainMenu>()?.ShowLoadSaveDialog(response.Parser);
             }
         }, "getRecord", ServerHelper.GetUserId());

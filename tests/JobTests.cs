@@ -104,6 +104,11 @@ quit
         // The colour chosen for the owned skin is kept; a drag turns the car on the platform.
         Assert.Contains("Hatchback 1", player.Prefs()["StringCell.CarCustomisation"]);
         Assert.Contains("facing 105", Player.LastShow(output));
+
+        // Campaign browses the map car's skins: past a locked one and back, the saved colour stays.
+        output = player.Run(Player.ToCampaignGarage + "click CarColorHolder.ColorCar Swatch(Clone)\nclick Garage.Change True\nclick Garage.Change False\nshow\nquit\n");
+        Assert.Contains("paint RGBA(0.1, 0.2, 0.8, 1)", Player.LastShow(output));
+        Assert.Contains("Hatchback 1", player.Prefs()["StringCell.CarCustomisation"]);
     }
 
     [Fact]
@@ -289,8 +294,12 @@ quit
         player.Run(Player.SignUp(Email(), fast) + Player.Race(true) + send + "quit\n");
         var other = new Player(player.url);
         string output = other.Run(Player.SignUp(Email(), slow) + Player.Race(true).Replace("input Vertical 1", "input Vertical 1\nframes 100\ninput Vertical 0\nframes 100\ninput Vertical 1")
-            + send + "click MainMenu.LoadHighscore\nframes 2\nshow\nclick MainMenu.Return\nset Info.mapSection 1\nclick MainMenu.LoadHighscore\nframes 2\nshow\n");
+            + send + "click MainMenu.LoadHighscore\nframes 2\nshow\nclick MainMenu.Return\nclick AccountMenu.OnClick\nclick AccountMenuItems.LogOut\nclick MainMenu.LoadHighscore\nframes 2\nshow\n"
+            + "click MainMenu.Return\nset Info.mapSection 1\nclick MainMenu.LoadHighscore\nframes 2\nshow\n");
         Assert.Matches($"Name \"{fast}\"[\\s\\S]*colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"[0-9]+\"\\s+Time \"[0-9:.]+\"\\s+Name \"{slow}\"", output.Split("> show")[1]);
+        // Logged out, no row is the player's.
+        Assert.Contains($"Name \"{slow}\"", output.Split("> show")[2]);
+        Assert.DoesNotContain("colour RGBA(1, 0.8, 0.2, 1)", output.Split("> show")[2]);
         // A section that nobody has raced: ten unfilled places, no toast.
         Assert.Matches("Header \"Place  Time  Name\"\\s+" + string.Join("\\s+", Enumerable.Range(1, 10).Select(place => $"Place \"{place}\"")), Player.LastShow(output));
         Assert.Contains("Toast alpha 0.00", Player.LastShow(output));
@@ -313,6 +322,7 @@ quit
         string output = player.Run(Player.Race(true) + "click Summary.End\nframes 150\nclick Account.LoadHighscore\nframes 2\nshow\nquit\n");
         Assert.Matches("Row\\(Clone\\) colour RGBA\\(1, 0.8, 0.2, 1\\)\\s+Place \"1\"\\s+Time \"00:1[0-9].[0-9]+\"\\s+Name \"Ann\"", Player.LastShow(output));
         Assert.Equal("1", player.Prefs()["IntCell.RecordVersion"]);
+        Assert.DoesNotContain("LoadSaveDialog", player.Run("frames 5\nshow\nquit\n"));
 
         // Another device offers the server's progress after sign-in and merges it.
         var other = new Player(player.url);
@@ -326,6 +336,20 @@ quit
         player.Run(Player.Race(false) + "quit\n");
         Assert.Equal("1", player.Prefs()["BoolCell.Desynchornization"]);
         Assert.Equal("450", player.Prefs()["IntCell.UnsynchronizedExp"]);
+
+        // Online progress whose upload failed synchronises at the next start.
+        var prefs = other.Prefs();
+        prefs["BoolCell.Desynchornization"] = "1";
+        File.WriteAllText(Path.Combine(other.DataPath, "PlayerPrefs.json"), System.Text.Json.JsonSerializer.Serialize(prefs));
+        other.Run("frames 5\nquit\n");
+        Assert.Equal("0", other.Prefs()["BoolCell.Desynchornization"]);
+        Assert.Equal("3", other.Prefs()["IntCell.RecordVersion"]);
+
+        // Quit aborts an upload under way, not one that has ended.
+        other.Run("frames 5\nclick Summary.SaveRecord\nframes 2\nquit\n");
+        Assert.Equal("0", other.Prefs()["BoolCell.Desynchornization"]);
+        other.Run("frames 5\nclick Summary.SaveRecord\nquit\n");
+        Assert.Equal("1", other.Prefs()["BoolCell.Desynchornization"]);
     }
 
     [Fact]
@@ -375,6 +399,10 @@ frames 2
 show
 frames 200
 show
+click SignInWindow.SignIn
+click BlockerWindow.Return
+frames 3
+show
 ");
         string[] shows = output.Split("> show");
         Assert.Matches("Blocker <blocker>\\s+AccountLoading\\(Clone\\) ==\\s+Status \"Loading 50%\"", shows[1]);
@@ -382,6 +410,8 @@ show
         Assert.Contains("Toast alpha 1.00", shows[2]);
         Assert.Contains("Wrong email or password", shows[2]);
         Assert.Contains("Toast alpha 0.00", shows[3]);
+        // A click on the blocker closes the loading window; the answer still comes.
+        Assert.Contains("Toast alpha 1.00", shows[4]);
     }
 
     [Fact]

@@ -76,15 +76,12 @@ namespace MainMenu
                 // The name is the rest of the line, so it may contain spaces.
                 string name = parser.GetTheRestOfLine();
                 rowScore.name.text = name;
-                if (isLoggedIn)
-                {
-                    // Outside the game, rows that aren't the player's are reset to white to clear
-                    // an earlier highlight.
-                    if (name == VoxelAccount.nick)
-                        rowScore.Background.color = UIEffect.effect.selectionColor.image;
-                    else if (!IsGame)
-                        rowScore.Background.color = Color.white;
-                }
+                // Outside the game, rows that aren't the player's are reset to white to clear
+                // an earlier highlight, also after logging out.
+                if (isLoggedIn && name == VoxelAccount.nick)
+                    rowScore.Background.color = UIEffect.effect.selectionColor.image;
+                else if (!IsGame)
+                    rowScore.Background.color = Color.white;
             }
         }
     }

@@ -9,7 +9,11 @@ namespace Common.Account
         public override Attribute Attributes => Attribute.doNotEnableInteractable | Attribute.drawComponents;
         public Text text;
 
-        public void CloseConnectionStatus() => Quit();
+        public void CloseConnectionStatus()
+        {
+            // A click on the blocker may have closed the window already.
+            if (IsOpen) Quit();
+        }
 
         public void ThrowConnectionError(string error) => Toast.Show(error);
 

@@ -12,13 +12,12 @@ namespace MainMenu.GarageWindow
         {
             int skin = car.carInfo.skins.AdjustId(car.skinId, next.ToSign());
             CreateSkin(skin);
+            SetAvailability();
 
             // The saved colour only belongs to the saved skin. Other skins start from the default
             // colour.
             if (skin == Preference.GetCarSkin(car.carName)) LoadCarColor();
             else SetDefaultCarColor();
-
-            SetAvailability();
         }               
        
         public bool SetSkin()

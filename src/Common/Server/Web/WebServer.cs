@@ -21,7 +21,12 @@ namespace Common.Server.Web
             connections.Clear();
         }
 
-        public void CreateConnection(string page, Request request, params IArgument[] arguments) => StartCoroutine(new Connection(request, arguments).Begin(page));
+        public void CreateConnection(string page, Request request, params IArgument[] arguments)
+        {
+            var connection = new Connection(request, arguments);
+            connections.Add(connection);
+            StartCoroutine(connection.Begin(page, () => connections.Remove(connection)));
+        }
 
         public void CreateConnection(string page, Request request, CommandBuilder commandBuilder, params IArgument[] arguments)
         {
@@ -56,13 +61,14 @@ namespace Common.Server.Web
                 CreateForm(arguments);
             }
 
-            public IEnumerator Begin(string page)
+            public IEnumerator Begin(string page, Action onEnd)
             {
                 var wait = new WaitForEndOfFrame();
                 ShowConnectionStatus();
                 if (!Device.InternetConnection)
                 {
                     Abort(InternetConnectionError);
+                    onEnd();
                     yield break;
                 }
                 // The address is a setting: GAME_SERVER_URL, else the game's server.
@@ -88,6 +94,7 @@ namespace Common.Server.Web
                         request.Complete(text);
                 }
                 www.Dispose();
+                onEnd();
             }
 
             private string GetText(string text)
