@@ -86,7 +86,7 @@ namespace UnityEngine.Purchasing
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             readonly IStoreListener listener;
-            readonly List<Product> paid = new List<Product>();
+            readonly HashSet<Product> paid = new HashSet<Product>();
             public ProductCollection products { get; } = new ProductCollection();
             public Store(IStoreListener listener) => this.listener = listener;
             public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default;
@@ -104,7 +104,7 @@ namespace UnityEngine.Purchasing
 
             public void RestoreTransactions(Action<bool> callback)
             {
-                foreach (var product in paid.Distinct().ToList())
+                foreach (var product in paid)
                     listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
                 callback(true);
             }
