@@ -82,10 +82,10 @@ static class Scenes
         menu.mapTypes = new[] { "Downhill", "Uphill" }.Select((name, i) => MakeTile(menu.mapTypesGroup.transform, name, Assets.Sprite("tile"), menu, "ShowMaps", i)).ToArray();
         menu.mapsGroup = Grid("Maps", canvas, 3, true);
         menu.maps = Assets.maps.Select((map, i) => MakeTile(menu.mapsGroup.transform, map.name, map.landInfo.photo, menu, "ShowMapSections", i)).ToArray();
-        // The sections' window holds its grid; both carry one name, under which the overlays are kept.
+        // The sections' window holds its grid.
         var sections = SceneWindow<MainMenu.Window>("MapSections", canvas).transform;
         menu.mapPreview = Picture(sections, "Preview");
-        menu.mapSectionsGroup = Grid("MapSections", sections, 1, false).GetComponent<GridLayoutGroup>();
+        menu.mapSectionsGroup = Grid("Sections", sections, 1, false).GetComponent<GridLayoutGroup>();
         menu.mapSections = "ABCD".Select((name, i) =>
         {
             var tile = MakeTile(menu.mapSectionsGroup.transform, "Section " + name, Assets.Sprite("768x128"), menu, "SelectMapSection", i);

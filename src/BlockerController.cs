@@ -14,11 +14,11 @@ public class BlockerController {
 
     public void AddBlocker(WindowsController windowsController, Window window) {
         if (lastWindow) {
-            windows.Push(window);
-            coversAmount++;
+            windows.Push(lastWindow);
         } else {
             blocker.Begin(windowsController);
         }
+        coversAmount++;
         EnableBlocker(window);
     }
 

@@ -494,7 +494,7 @@ public class Car : MonoBehaviour
         if (speed < 20)
             return Mathf.Lerp(1, stiffnessStrength * 0.2f, (speed - 5) / 15);
         else if (speed > 120)
-            return Mathf.Lerp(stiffnessStrength, 1, (speed - 125 + 5) / 5);
+            return Mathf.Lerp(stiffnessStrength * 1.2f, 1, (speed - 125 + 5) / 5);
 
         return getStiffness();
     }
@@ -546,7 +546,7 @@ public class Car : MonoBehaviour
 
     public bool IsDrifting => stiffnessStrength != 1;
 
-    public bool IsReversing => brakePressed && rpm > 0;
+    public bool IsReversing => brakePressed && rpm <= 0;
 
     public float Speed
     {
@@ -578,10 +578,10 @@ public class Car : MonoBehaviour
     private class Assistance : RawControl
     {
         /// <summary>
-        /// This array is static, so the change made for Undriftable cars in the constructor
-        /// persists for every later Assistance instance.
+        /// Each Assistance has its own array, so the change made for Undriftable cars in the
+        /// constructor stays with that car.
         /// </summary>
-        private static readonly int[] speedTresholds = new int[]
+        private readonly int[] speedTresholds = new int[]
         {
             0,
             50,

@@ -132,7 +132,7 @@ public class CarCreator
             Vector3 position = spotLight.localPosition;
             position.y = 1.5f;
             // Light is placed 1.375 back from the collider's front edge, measured from its centre.
-            position.z = model.collider.size.z / 2 - model.collider.center.z - 1.375f;
+            position.z = model.collider.size.z / 2 + model.collider.center.z - 1.375f;
             spotLight.localPosition = position;
         }
 

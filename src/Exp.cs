@@ -20,8 +20,7 @@ public class Exp
     {
         this.value += value;
 
-        // An exact hit on required does not level up here, but Update would count it.
-        if (this.value > required)
+        if (this.value >= required)
         {
             Update();
             return true;

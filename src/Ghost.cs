@@ -213,7 +213,7 @@ public class Ghost : MonoBehaviour {
   GhostPart ghostPart;
 
   byte[] updateDelays = { 10 };
-  byte updateDelaysAmount = 1;
+  int updateDelaysAmount = 1;
 
   void Awake() {
     if (Info.freeRide || Preference.carGhost == Preference.CarGhost.Disabled) {
@@ -248,9 +248,8 @@ public class Ghost : MonoBehaviour {
 
     denominator /= nod;
 
-    // The reduced denominator is the length of the cycle; it has to fit in a byte or the cast
-    // truncates it.
-    updateDelaysAmount = (byte)denominator;
+    // The reduced denominator is the length of the cycle, e.g. 50000 for 0.22222.
+    updateDelaysAmount = denominator;
     updateDelays = new byte[updateDelaysAmount];
 
     float count = 0;

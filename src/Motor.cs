@@ -49,15 +49,16 @@ public class Motor
                 delay += gearsLengths[i];
             }
 
-            // Both terms use this sound's progress; old.progress is not used here.
-            delay -= progress * gearsLengths[clipId] + progress * gearsLengths[old.clipId];
+            // Takes off what this sound has played of its gear and what the old one had left of
+            // its own.
+            delay -= progress * gearsLengths[clipId] + (1 - old.progress) * gearsLengths[old.clipId];
 
             return delay;
         }
 
         public bool IsSlowingDown(Sound old)
         {
-            return clipId <= old.clipId && progress < old.progress;
+            return clipId < old.clipId || clipId == old.clipId && progress < old.progress;
         }
 
         public override string ToString()

@@ -17,8 +17,8 @@ public class PageController : MonoBehaviour {
     #region Attributes
 
     /// <summary>
-    /// Pages that were hidden rather than destroyed, keyed by their GameObject, so creating them
-    /// again reuses the instance.
+    /// Pages that are hidden rather than destroyed, keyed by the GameObject they were created from
+    /// (or their own, when added as they are), so creating them again reuses the instance.
     /// </summary>
     private Dictionary<GameObject, IPage> leftPages;
 
@@ -74,7 +74,8 @@ public class PageController : MonoBehaviour {
         if (leftPages.ContainsKey(page.GameObject)) {
             page = leftPages[page.GameObject];
         } else {
-            GameObject newPage = Instantiate(page.GameObject, canvas);
+            GameObject original = page.GameObject;
+            GameObject newPage = Instantiate(original, canvas);
             
             // A PurePage keeps its wrapper, which is pointed at the copy. Other pages are replaced
             // by the IPage component on the copy.
@@ -82,6 +83,10 @@ public class PageController : MonoBehaviour {
                 (page as PurePage).gameObject = newPage;
             } else {
                 page = newPage.GetComponent<IPage>();
+            }
+
+            if (!page.Wipe) {
+                leftPages.Add(original, page);
             }
         }
 
@@ -102,7 +107,7 @@ public class PageController : MonoBehaviour {
         } else {
             page.GameObject.SetActive(false);
 
-            if (!leftPages.ContainsKey(page.GameObject)) {
+            if (!leftPages.ContainsValue(page)) {
                 leftPages.Add(page.GameObject, page);
             }
         }

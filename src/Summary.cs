@@ -51,7 +51,7 @@ public class Summary : Window
         // medalId counts how many thresholds in a row the run beats, from 0 to 4, so medals needs
         // five sprites.
         int medalId = 0;
-        while (medalId < 4 && cutScore < CutScore(section.times[medalId]))
+        while (medalId < 4 && cutScore <= CutScore(section.times[medalId]))
             medalId++;
 
         medalImage.sprite = medals[medalId];

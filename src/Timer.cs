@@ -66,11 +66,13 @@ public class Timer : MonoBehaviour
 
         public void Update(float time)
         {
-            int intTime = (int)time;
+            // Rounded to hundredths first, so 59.996 carries into 01:00.00.
+            int hundredths = Mathf.RoundToInt(time * 100);
+            int intTime = hundredths / 100;
             minutes = intTime / 60;
             seconds = intTime % 60;
             // Despite the name, this holds hundredths of a second, e.g. 75.46 gives 01:15.46.
-            milliseconds = Mathf.RoundToInt((time - intTime) * 100);
+            milliseconds = hundredths % 100;
         }
         public override string ToString() => $"{NumToStr(minutes)}:{NumToStr(seconds)}.{NumToStr(milliseconds)}";
 

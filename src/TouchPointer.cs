@@ -15,7 +15,7 @@ public class TouchPointer : Pointer {
     public override Vector2 Position => touch.position;
     public override Vector2 Delta => touch.deltaPosition;
 
-    public override bool IsClicked => IsUp;
+    public override bool IsClicked => touch.phase == TouchPhase.Ended;
     public override bool IsDown => touch.phase == TouchPhase.Began;
     public override bool IsUp => touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
     public override bool IsPressed => touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary;

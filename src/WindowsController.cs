@@ -7,7 +7,7 @@ public class WindowsController {
     public readonly Transform container;
     public readonly object controller;
 
-    public bool IsAlmostEmpty => !lastWindow.owner;
+    public bool IsAlmostEmpty => !IsReturnable;
     public bool IsEmpty => !lastWindow;
     public bool IsReturnable => lastWindow && lastWindow.owner;
 
@@ -125,13 +125,12 @@ public class WindowsController {
 
     public void CloseStackedWindows() {
         while (lastWindow.owner) {
-            Close(lastWindow.owner);
-            lastWindow = lastWindow.owner;
+            Close(lastWindow);
         }
     }
 
     public void Return() {
-        if (lastWindow.owner) 
+        if (IsReturnable) 
             CloseLastOne();
     }
 

@@ -45,6 +45,8 @@ show
 click MainMenu.ShowMapSections 0
 show
 click MainMenu.Return
+click MainMenu.ShowMapSections 0
+click MainMenu.Return
 click MainMenu.Return
 click MainMenu.ShowInfo
 show
@@ -71,6 +73,12 @@ click MainMenu.SelectMapSection 0
 frames 1
 click Garage.Change False
 show
+click Garage.ShowSkinSelectionWindow
+click SkinSelection.Change True
+click SkinSelection.SetSkin
+show
+click Communique.Quit
+click MainMenu.Return
 click Garage.Change True
 click Garage.ShowSkinSelectionWindow
 click SkinSelection.Change True
@@ -98,9 +106,11 @@ quit
         Assert.Contains("Name \"Electric\"", electric);
         Assert.Contains("Motor \"N/A\"", electric);
         Assert.Contains("Drivetrain \"4WD\"", electric);
-        Assert.Contains("Label \"Locked\"", output.Split("> show")[2]);
-        Assert.Contains("Message \"Level 5 is required\"", output.Split("> show")[3]);
-        Assert.Contains("Label \"Buy skin\"", output.Split("> show")[4]);
+        // Each car's second skin needs the same level.
+        Assert.Contains("Message \"Level 5 is required\"", output.Split("> show")[2]);
+        Assert.Contains("Label \"Locked\"", output.Split("> show")[3]);
+        Assert.Contains("Message \"Level 5 is required\"", output.Split("> show")[4]);
+        Assert.Contains("Label \"Buy skin\"", output.Split("> show")[5]);
         // The colour chosen for the owned skin is kept; a drag turns the car on the platform.
         Assert.Contains("Hatchback 1", player.Prefs()["StringCell.CarCustomisation"]);
         Assert.Contains("facing 105", Player.LastShow(output));
@@ -284,6 +294,12 @@ quit
         string output = player.Run("click MainMenu.ShowOptions\nclick MainMenu.ShowGameplayWindow\nclick Gameplay.ShowControlsWindow\nclick MainMenu.Control.Change 7\n"
             + Player.Race(false).Replace("\nframes 3\n", steer));
         Assert.Contains("front wheels 24°", Player.LastShow(output));
+
+        // An undriftable car raced first leaves the next car's steering at low speed as it is.
+        const string undriftableRace = "click MainMenu.ShowMapTypes 2\nclick MainMenu.ShowMaps 0\nclick MainMenu.ShowMapSections 0\nclick MainMenu.SelectMapSection 0\nframes 1\n"
+            + "click Garage.Change False\nclick Garage.SelectCar\nframes 1\nclick ConfirmDialog.OnCancel\nframes 3\nclick UI.Quit\nframes 3\n";
+        output = new Player(player.url).Run(undriftableRace + Player.Race(false).Replace("frames 1100\ninput Vertical 0\n", "frames 40\ninput Vertical 0\ninput Horizontal 1\nframes 40\nshow\nquit\n"));
+        Assert.Contains("front wheels 19°", Player.LastShow(output));
     }
 
     [Fact]
@@ -385,6 +401,13 @@ show
         Assert.Contains("Maps ==", shows[2]);
         Assert.Contains("MapTypes ==", shows[3]);
         Assert.Contains("cursor shown", shows[3]);
+
+        // The highlight on the second colour stays on the page when the next car has one colour.
+        string press(string axis, int value) => $"input {axis} {value}\nframes 1\ninput {axis} 0\nframes 1\n";
+        output = player.Run("click SignInWindow.Quit\nclick MainMenu.ShowMapTypes 2\nclick MainMenu.ShowMaps 0\nclick MainMenu.ShowMapSections 0\nclick MainMenu.SelectMapSection 0\nframes 2\n"
+            + string.Concat(Enumerable.Repeat(press("Vertical", -1), 4)) + press("Horizontal", 1) + "click Garage.Change False\nframes 2\n"
+            + string.Concat(Enumerable.Repeat(press("Vertical", 1), 4)) + press("Submit", 1) + "show\n");
+        Assert.Contains("Name \"Muscle\"", Player.LastShow(output));
     }
 
     [Fact]

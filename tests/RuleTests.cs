@@ -105,6 +105,27 @@ public class RuleTests
     }
 
     [Fact]
+    public void BlockerStaysBehindEachOpenPopup()
+    {
+        var blockerObject = new GameObject("Blocker");
+        blockerObject.SetActive(false);
+        var blocker = blockerObject.AddComponent<BlockerWindow>();
+        (blocker.gameObject, blocker.transform) = (blockerObject, blockerObject.transform);
+        blockerObject.SetActive(true);
+        var windows = new WindowsController(null, new GameObject("Canvas").transform, BlockerController.main);
+        Common.Account.LoadingWindow Popup() => windows.Open(new GameObject("Loading").AddComponent<Common.Account.LoadingWindow>());
+
+        Popup().Quit();
+        var first = Popup();
+        Popup().Quit();
+        Assert.True(blockerObject.activeSelf);
+        // A click on the blocker closes the popup left under it.
+        blocker.Return();
+        Assert.False(first.IsOpen);
+        Assert.False(blockerObject.activeSelf);
+    }
+
+    [Fact]
     public void ExperienceLevelsUpPastEachThreshold()
     {
         var exp = new Exp(2079);

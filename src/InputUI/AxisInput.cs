@@ -231,7 +231,12 @@ namespace InputUI {
 
             // An empty page disables the whole controller instead of selecting anything.
             emptyPage = length == 0;
-            // A restored position is used as is, so it must still fit the rebuilt grid.
+            // A restored position is kept inside the rebuilt grid, e.g. row 3 of a two-row page
+            // becomes row 1.
+            if (!emptyPage) {
+                currentY = Math.Min(currentY, rowsAmount - 1);
+                currentX = Math.Min(currentX, grid[currentY].Length - 1);
+            }
             SelectImage(currentX, currentY);
             blockade = false;
         }

@@ -73,8 +73,7 @@ namespace MainMenu
             menuContainer.SetActive(!mapEnd);
 
             if (mapEnd) {
-                if (Info.freeRide)
-                    highscoreObject.SetActive(false);
+                highscoreObject.SetActive(!Info.freeRide);
                 ReceiveAwards();
             }
         }
@@ -107,6 +106,7 @@ namespace MainMenu
             if (amount == 0)
                 return;
 
+            loop = true;
             UI.StartCoroutine(ReceiveAwards(amount));
         }
 

@@ -50,7 +50,7 @@ namespace MainMenu
         public GameObject medalsContainer;
         /// <summary>
         /// Overlay objects added by AddFields, keyed by grid group name so they can be destroyed
-        /// when the window of the same name closes.
+        /// when the window holding that grid closes.
         /// </summary>
         private Dictionary<string, GameObject[]> fields = new Dictionary<string, GameObject[]>();
         [Header("Options")]
@@ -497,9 +497,10 @@ namespace MainMenu
 
         private void DestroyWindowFields(GameObject window)
         {
-            var name = window.name;
+            // The overlays are kept under the name of the grid that the window holds.
+            var name = window.GetComponentInChildren<GridLayoutGroup>(true)?.name;
 
-            if (!fields.TryGetValue(name, out var fieldPath))
+            if (name == null || !fields.TryGetValue(name, out var fieldPath))
                 return;
 
             foreach (var go in fieldPath)

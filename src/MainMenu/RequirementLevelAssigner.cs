@@ -21,8 +21,7 @@ namespace MainMenu
                         data[i] = new Data(skin.colorVariants.Length);
                         skin.requirementLevel = data[i].requirementLevel;
                         if(s > 0) {
-                            skin.requirementLevel.skin = skinLevel;
-                            skinLevel += 5;
+                            skin.requirementLevel.skin = (byte)(skinLevel * s);
                         }
                     }
                 }
