@@ -296,7 +296,7 @@ quit
         Assert.Contains("front wheels 24°", Player.LastShow(output));
 
         // An undriftable car raced first leaves the next car's steering at low speed as it is.
-        const string undriftableRace = "click MainMenu.ShowMapTypes 2\nclick MainMenu.ShowMaps 0\nclick MainMenu.ShowMapSections 0\nclick MainMenu.SelectMapSection 0\nframes 1\n"
+        string undriftableRace = Player.ToCampaignGarage.Replace("ShowMapTypes 0", "ShowMapTypes 2")
             + "click Garage.Change False\nclick Garage.SelectCar\nframes 1\nclick ConfirmDialog.OnCancel\nframes 3\nclick UI.Quit\nframes 3\n";
         output = new Player(player.url).Run(undriftableRace + Player.Race(false).Replace("frames 1100\ninput Vertical 0\n", "frames 40\ninput Vertical 0\ninput Horizontal 1\nframes 40\nshow\nquit\n"));
         Assert.Contains("front wheels 19°", Player.LastShow(output));
@@ -404,7 +404,7 @@ show
 
         // The highlight on the second colour stays on the page when the next car has one colour.
         string press(string axis, int value) => $"input {axis} {value}\nframes 1\ninput {axis} 0\nframes 1\n";
-        output = player.Run("click SignInWindow.Quit\nclick MainMenu.ShowMapTypes 2\nclick MainMenu.ShowMaps 0\nclick MainMenu.ShowMapSections 0\nclick MainMenu.SelectMapSection 0\nframes 2\n"
+        output = player.Run("click SignInWindow.Quit\n" + Player.ToCampaignGarage.Replace("ShowMapTypes 0", "ShowMapTypes 2") + "frames 1\n"
             + string.Concat(Enumerable.Repeat(press("Vertical", -1), 4)) + press("Horizontal", 1) + "click Garage.Change False\nframes 2\n"
             + string.Concat(Enumerable.Repeat(press("Vertical", 1), 4)) + press("Submit", 1) + "show\n");
         Assert.Contains("Name \"Muscle\"", Player.LastShow(output));
