@@ -18,8 +18,8 @@ public class AppController : MonoBehaviour
     void Awake()
     {
         // Game time runs at 90% speed, with a physics step of 0.018 s.
-        Time.timeScale = 0.9f;
-        Time.fixedDeltaTime = 0.018f;
+        Time.timeScale = Engine.timeScale;
+        Time.fixedDeltaTime = Engine.fixedDeltaTime;
 
         // RunId only increments on quit, so this branch runs until the first clean exit.
         if (FirstRun)
@@ -64,7 +64,7 @@ public class AppController : MonoBehaviour
         // Counting the run at quit means a session that ends without a clean quit still counts as
         // a first run.
         Storage.Increment(IntCell.RunId);
-        Storage.Set(ByteCell.AppVersion, (byte)3);
+        Storage.Set(ByteCell.AppVersion, Engine.appVersion);
     }
 
     public bool IsGamepadAvailable()

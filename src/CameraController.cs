@@ -55,7 +55,7 @@ public class CameraController : MonoBehaviour
 
         public void Update()
         {
-            const float shakeSpeed = 0.089999996f;
+            const float shakeSpeed = 5 * Engine.fixedDeltaTime;
             // Eases 9% of the way per fixed step. The quaternion starts zeroed, so the first steps
             // blend from a degenerate rotation.
             quaternion = Quaternion.Lerp(quaternion, car.transform.rotation, shakeSpeed);
@@ -100,14 +100,14 @@ public class CameraController : MonoBehaviour
 
             // LookRotation is given a zero vector when the camera sits at the body's centre.
             var worldRotation = Quaternion.LookRotation(target.bounds.center - transform.position, Vector3.up);
-            transform.rotation = Quaternion.Lerp(transform.rotation, worldRotation, 0.081f);
+            transform.rotation = Quaternion.Lerp(transform.rotation, worldRotation, lookSpeed * Engine.fixedDeltaTime);
 
             transform.position = worldPosition;
         }
 
         private Vector3 GetNewLocalPosition(float speed)
         {
-            return point.InverseTransformPoint(Vector3.Lerp(transform.position, point.position, speed * 0.018f));
+            return point.InverseTransformPoint(Vector3.Lerp(transform.position, point.position, speed * Engine.fixedDeltaTime));
         }
 
         public void SetDelay(float value)
@@ -153,7 +153,7 @@ public class CameraController : MonoBehaviour
         {
             // At 0.018 per unit, speed 35 moves 63% of the way toward the camera point each step
             // and speed 12 moves 21.6%.
-            return point.InverseTransformPoint(Vector3.Lerp(transform.position, point.position, speed * 0.018f));
+            return point.InverseTransformPoint(Vector3.Lerp(transform.position, point.position, speed * Engine.fixedDeltaTime));
         }
 
         public void SetDelay(float value)

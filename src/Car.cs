@@ -733,7 +733,7 @@ public class Car : MonoBehaviour
                 {
                     // The counter grows by 0.02 per step, so the brake toggles on or off every
                     // sixth step. Rounding to hundredths stops float drift from delaying it.
-                    currentBrake = Mathf.Round((currentBrake + driftableCarSpeedRotation) * 100) / 100;
+                    currentBrake = Mathf.Round((currentBrake + Engine.realSecondsPerFrame) * 100) / 100;
                 }
             }
             else if (lastValue)

@@ -65,9 +65,9 @@ public class CarModel : MonoBehaviour
             while (time < 1.0f) {
                 yield return wait;
 
-                // At this rate each swing takes about 0.9 seconds (1 / 1.1111112). Lerp clamps
-                // time past 1, so the last frame lands exactly on the end rotation.
-                time += Time.deltaTime * 1.1111112f;
+                // At this rate each swing takes about 0.9 seconds (1 / Engine.timeMultiplier). Lerp
+                // clamps time past 1, so the last frame lands exactly on the end rotation.
+                time += Time.deltaTime * Engine.timeMultiplier;
                 transform.localRotation = Quaternion.Lerp(start, end, time);
             }
         }

@@ -55,7 +55,7 @@ public class Controller : MonoBehaviour
             audioController.Pause();
         } else {
             Library.ui.Return();
-            SetTimeScale(0.9f);
+            SetTimeScale(Engine.timeScale);
             audioController.UnPause();
         }
     }
@@ -73,7 +73,7 @@ public class Controller : MonoBehaviour
 
     public void OnQuit()
     {
-        SetTimeScale(0.9f);
+        SetTimeScale(Engine.timeScale);
         Library.car.OnQuit();
     }
 

@@ -11,13 +11,13 @@ public class Ghost : MonoBehaviour {
 
     public File(List<Data> route) {
       this.route = new Queue<Data>(route);
-      this.timeScale = 0.9f;
+      this.timeScale = Engine.timeScale;
     }
     
     public float Duration {
       get {
         // This is an estimate built from the sample count and fixed factors.
-        return route.Count * stampDelay * 0.7f * 1000 / 50f;
+        return route.Count * stampDelay * Engine.timeScaleGhost * Engine.Time.decimals / Engine.fps;
       }
     }
   }
@@ -212,14 +212,14 @@ public class Ghost : MonoBehaviour {
   bool isPlaying;
   GhostPart ghostPart;
 
-  byte[] updateDelays = { 10 };
+  byte[] updateDelays = { stampDelay };
   int updateDelaysAmount = 1;
 
   void Awake() {
     if (Info.freeRide || Preference.carGhost == Preference.CarGhost.Disabled) {
       return;
     }
-    float multiplier = 0.7777778f;
+    float multiplier = Engine.timeScaleGhost / Engine.timeScale;
     if (Preference.carGhost == Preference.CarGhost.Silver || Preference.carGhost == Preference.CarGhost.Gold) {
       multiplier *= Engine.medalsMultiplier[(int)Preference.carGhost - 2];
     }

@@ -15,7 +15,7 @@ public class Timer : MonoBehaviour
         if (stop) return;
         // Adds one 0.02 s step per physics tick. Rounding to milliseconds stops float drift from
         // building up.
-        time = Mathf.Round((time + 0.02f)*1000)/1000;
+        time = Mathf.Round((time + Engine.realSecondsPerFrame) * Engine.Time.decimals) / Engine.Time.decimals;
     }
 
     public void Launch() => stop = false;
@@ -26,7 +26,7 @@ public class Timer : MonoBehaviour
     /// <summary>
     /// Score is 90% of the time in milliseconds, e.g. 60 s gives 54000.
     /// </summary>
-    public int GetScore() => Mathf.RoundToInt(time * 1000 * 0.9f);
+    public int GetScore() => Mathf.RoundToInt(time * Engine.Time.decimals * Engine.timeScale);
 
     public static string ConvertScoreToMinutes(int score)
     {
@@ -35,8 +35,8 @@ public class Timer : MonoBehaviour
     public static float ConvertScoreToSeconds(int score)
     {
         // Inverse of GetScore, rounded to hundredths, e.g. 54000 gives 60.00 s.
-        float time = score * (1 + 1f/9) / 1000;
-        return Mathf.Round(time * 100) / 100;
+        float time = score * Engine.timeMultiplier / Engine.Time.decimals;
+        return Mathf.Round(time * Engine.Time.visibleDecimals) / Engine.Time.visibleDecimals;
     }
 
     public static string ConvertSecondsToMinutes(float time)
