@@ -130,19 +130,19 @@ public class Motor
     }
 
     /// <summary>
-    /// Gear 1 rises from 0.50 to 0.80 and gear 2 from 0.80 to about 0.95, so each curve starts
-    /// where the last one ended. Gears 3 to 6 then fall by about 0.09 across each gear.
+    /// Gear 1 rises from 0.50 to 0.80 and gear 2 from 0.80 to 0.95, so each curve starts where the
+    /// last one ended. Gears 3 to 6 then fall to 0.86, 0.77, 0.68 and 0.60.
     /// </summary>
     public void Turbo()
     {
         accelerationLevels = new System.Func<float, float>[]
         {
             x => 0.50f + x * x * 0.3f, // 1st
-            x => 0.80f + Mathf.Sqrt(x) * 0.14999998f, // 2nd
-            x => 0.95f + x * x * -0.089999974f, // 3rd
-            x => 0.86f + x * x * -0.09000003f, // 4th
-            x => 0.77f + x * x * -0.089999974f, // 5th
-            x => 0.68f + x * x * -0.07999998f, // 6th
+            x => 0.80f + Mathf.Sqrt(x) * (0.95f - 0.80f), // 2nd
+            x => 0.95f + x * x * (0.86f - 0.95f), // 3rd
+            x => 0.86f + x * x * (0.77f - 0.86f), // 4th
+            x => 0.77f + x * x * (0.68f - 0.77f), // 5th
+            x => 0.68f + x * x * (0.60f - 0.68f), // 6th
         };
     }
 
