@@ -17,7 +17,7 @@ public sealed class Award
     void Set(int value, string text)
     {
         // The last section pays four times the base, e.g. a 200 completion is worth 800.
-        this.value = value * (Info.IsLastSection ? 4 : 1);
+        this.value = value * (Info.IsLastSection ? Engine.Account.fullMapExpMultilier : 1);
         Add(text);
     }
 

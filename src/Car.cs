@@ -640,7 +640,7 @@ public class Car : MonoBehaviour
             }
             // Reaching full lock takes the same time at any speed, because the step is scaled by
             // max divided by the band angle.
-            wheelsAngle = Mathf.MoveTowards(wheelsAngle, car.wheelRotation, 0.05f * car.wheelsRotation.max / wheelsRotation);
+            wheelsAngle = Mathf.MoveTowards(wheelsAngle, car.wheelRotation, Engine.Car.Wheel.rotatingSpeed * car.wheelsRotation.max / wheelsRotation);
 
             return wheelsRotation * wheelsAngle;
         }

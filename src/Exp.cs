@@ -10,7 +10,7 @@ public class Exp
     public Exp(int value)
     {
         this.value = value;
-        multiplier = 1.04f;
+        multiplier = Engine.Account.expMultiplier;
         Update();
     }
 
@@ -33,15 +33,15 @@ public class Exp
     {
         // Each level needs 4% more than the one before, e.g. 2080, then 2163. value keeps only the
         // remainder, and the level is capped at 200.
-        for (int i = level; i < 200; i++)
+        for (int i = level; i < Engine.Account.maxLevel; i++)
         {
-            required = (int)(2000f * multiplier);
+            required = (int)(Engine.Account.requiredExp * multiplier);
 
             if (value < required)
                 break;
 
             value -= required;
-            multiplier *= 1.04f;
+            multiplier *= Engine.Account.expMultiplier;
             level++;
         }
     }

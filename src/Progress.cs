@@ -25,7 +25,7 @@ public static class Progress
 
     public static void AddDailyRewards(Action updateText)
     {
-        leftDailyRewards = 3;
+        leftDailyRewards = Engine.Account.dailyRewards;
         updateText();
     }
 
@@ -169,12 +169,12 @@ public static class Progress
         int prevLevel = level - 1;
         CarInfo[] cars = Library.stock.cars;
 
-        for (int carId = 0; carId < 7; carId++)
+        for (int carId = 0; carId < Engine.carsAmount; carId++)
         {
             CarInfo carInfo = cars[carId];
             // Only the first 7 cars and up to 3 skins each can unlock by level. The others are
             // bought.
-            int skinCount = Math.Min(carInfo.skins.Length, 3);
+            int skinCount = Math.Min(carInfo.skins.Length, Engine.Progress.unlockableSkins);
 
             for (int skinId = 0; skinId < skinCount; skinId++)
             {
@@ -204,7 +204,7 @@ public static class Progress
     {
         // Sections 0 to 2 always lead to the next section. After section 3 the next map must be
         // unlocked.
-        return Info.mapSection + 1 < 4 ? true : IsMapUnlocked(Info.mapType, Info.map + 1);
+        return Info.mapSection + 1 < Engine.Map.sectionAmount ? true : IsMapUnlocked(Info.mapType, Info.map + 1);
     }
 
     public static bool IsMapUnlocked(int mapType, int mapId)
@@ -231,7 +231,7 @@ public static class Progress
         return result == 1;
     }
 
-    public static bool IsSkinBuyable(int skinId) => skinId > 3;
+    public static bool IsSkinBuyable(int skinId) => skinId > Engine.Progress.unlockableSkins;
 
     public static bool HaveGhostScore => GhostScore > 0;
 
@@ -247,27 +247,27 @@ public static class Progress
 
         public GhostTime()
         {
-            value = new int[2, 9, 4];
+            value = new int[Engine.Map.typeAmount, Engine.Map.amount, Engine.Map.sectionAmount];
             Save();
         }
 
         public GhostTime(Parser parser)
         {
-            value = new int[2, 9, 4];
+            value = new int[Engine.Map.typeAmount, Engine.Map.amount, Engine.Map.sectionAmount];
 
             // Data is stored in the order mapId, then mapType, then section. This order must match
             // ToText and Record.
-            for (int mapId = 0; mapId < 9; mapId++)
-                for (int mapType = 0; mapType < 2; mapType++)
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+            for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
+                for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                         value[mapType, mapId, mapSection] = parser.Int;
         }
 
         public void ToText(DataWriter writer)
         {
-            for (int mapId = 0; mapId < 9; mapId++)
-                for (int mapType = 0; mapType < 2; mapType++)
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+            for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
+                for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                         writer.Write(value[mapType, mapId, mapSection]);
         }
 
@@ -281,22 +281,22 @@ public static class Progress
 
         public Record()
         {
-            maps = new Map[2, 9, 4];
+            maps = new Map[Engine.Map.typeAmount, Engine.Map.amount, Engine.Map.sectionAmount];
 
-            for (int mapId = 0; mapId < 9; mapId++)
-                for (int mapType = 0; mapType < 2; mapType++)
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+            for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
+                for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                         maps[mapType, mapId, mapSection] = new Map();
         }
 
         public Record(Parser parser)
         {
             exp = parser.Int;
-            maps = new Map[2, 9, 4];
+            maps = new Map[Engine.Map.typeAmount, Engine.Map.amount, Engine.Map.sectionAmount];
 
-            for (int mapId = 0; mapId < 9; mapId++)
-                for (int mapType = 0; mapType < 2; mapType++)
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+            for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
+                for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                         maps[mapType, mapId, mapSection] = new Map(parser);
         }
 
@@ -305,11 +305,11 @@ public static class Progress
             Record record = new Record();
             record.exp = server.exp;
 
-            for (int mapType = 0; mapType < 2; mapType++)
+            for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
             {
-                for (int mapId = 0; mapId < 9; mapId++)
+                for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
                 {
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                     {
                         Map serverRecord = server.maps[mapType, mapId, mapSection];
                         Map localRecord = local.maps[mapType, mapId, mapSection];
@@ -325,7 +325,7 @@ public static class Progress
                         int[] localMedals = localRecord.medal.ToArray();
                         int[] serverMedals = serverRecord.medal.ToArray();
 
-                        for (int medalId = 0; medalId < 4; medalId++)
+                        for (int medalId = 0; medalId < Engine.medalsAmount; medalId++)
                         {
                             // Medals held locally but missing on the server are paid as
                             // experience. The last section pays four times, e.g. gold gives 2800.
@@ -333,8 +333,8 @@ public static class Progress
                             {
                                 int exp = Award.medalsExp[medalId];
 
-                                if (mapSection + 1 == 4)
-                                    exp *= 4;
+                                if (mapSection + 1 == Engine.Map.sectionAmount)
+                                    exp *= Engine.Account.fullMapExpMultilier;
 
                                 record.exp += exp;
                             }
@@ -352,9 +352,9 @@ public static class Progress
         {
             writer.Write(exp);
 
-            for (int mapId = 0; mapId < 9; mapId++)
-                for (int mapType = 0; mapType < 2; mapType++)
-                    for (int mapSection = 0; mapSection < 4; mapSection++)
+            for (int mapId = 0; mapId < Engine.Map.amount; mapId++)
+                for (int mapType = 0; mapType < Engine.Map.typeAmount; mapType++)
+                    for (int mapSection = 0; mapSection < Engine.Map.sectionAmount; mapSection++)
                         maps[mapType, mapId, mapSection].ToText(writer);
         }
     }

@@ -51,7 +51,7 @@ public class Summary : Window
         // medalId counts how many thresholds in a row the run beats, from 0 to 4, so medals needs
         // five sprites.
         int medalId = 0;
-        while (medalId < 4 && cutScore <= CutScore(section.times[medalId]))
+        while (medalId < Engine.medalsAmount && cutScore <= CutScore(section.times[medalId]))
             medalId++;
 
         medalImage.sprite = medals[medalId];
@@ -74,7 +74,7 @@ public class Summary : Window
     /// Scores are compared in tens, e.g. 12346 becomes 1235, so scores a few points apart can count
     /// as equal.
     /// </summary>
-    int CutScore(int score) => Mathf.RoundToInt(score / 10f);
+    int CutScore(int score) => Mathf.RoundToInt(score / Engine.Time.hiddenDecimals);
 
     bool ReceiveMedal(int value, int requirement) => value == 0 && !(cutScore > CutScore(requirement));
 

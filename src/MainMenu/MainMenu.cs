@@ -196,7 +196,7 @@ namespace MainMenu
         private void SetMapsAvailability()
         {
             // Assumes at least 9 map tiles and 9 stock maps.
-            var size = 9;
+            var size = Engine.Map.amount;
             var photo = UIEffect.effect.GetImage("512x256");
 
             for (int id = 0; id < size; id++) {
@@ -339,13 +339,13 @@ namespace MainMenu
 
         private void CountMedals(int[] result, int mapType)
         {
-            for (var mapId = 0; mapId < 9; mapId++)
+            for (var mapId = 0; mapId < Engine.Map.amount; mapId++)
                 CountMedals(result, mapType, mapId);
         }
 
         private void CountMedals(int[] result, int mapType, int mapId)
         {
-            for (var section = 0; section < 4; section++)
+            for (var section = 0; section < Engine.Map.sectionAmount; section++)
                 CountMedals(result, mapType, mapId, section);
         }
 
@@ -357,7 +357,7 @@ namespace MainMenu
         /// <summary>
         /// One counter per medal kind; the length must match the medal array.
         /// </summary>
-        private int[] PrepareCountMedals() => new int[4];
+        private int[] PrepareCountMedals() => new int[Engine.medalsAmount];
 
         private void WriteMedals(int[] result, GameObject gameObject)
         {

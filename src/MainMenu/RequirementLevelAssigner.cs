@@ -9,32 +9,31 @@ namespace MainMenu
         /// </summary>
         public static void Assign(CarInfo[] cars)
         {
-            var penality = 0.5f;
-            byte skinLevel = 5;
+            var penality = Engine.Progress.customisationEveryLevel;
             // Goes through skins 0 to 3, and for each skin through the seven cars.
-            for(int s = 0; s <= 3; ++s) {
-                var data = new Data[7];
-                for(int i = 0; i < 7; ++i) {
+            for(int skinId = 0; skinId < Engine.maxSkin; ++skinId) {
+                var data = new Data[Engine.carsAmount];
+                for(int i = 0; i < Engine.carsAmount; ++i) {
                     var car = cars[i];
-                    if(s < car.skins.Length) {
-                        var skin = car.skins[s];
+                    if(skinId < car.skins.Length) {
+                        var skin = car.skins[skinId];
                         data[i] = new Data(skin.colorVariants.Length);
                         skin.requirementLevel = data[i].requirementLevel;
-                        if(s > 0) {
-                            skin.requirementLevel.skin = (byte)(skinLevel * s);
+                        if(skinId > 0) {
+                            skin.requirementLevel.skin = (byte)(Engine.Progress.skinEveryLevel * skinId);
                         }
                     }
                 }
                 // Loops over variant number first, so each car's variant 1 is cheaper than any
                 // car's variant 2.
-                for(int cv = 1; cv < 10; ++cv) {
-                    for(int i = 0; i < 7; ++i) {
-                        var d = data[i];
-                        if(d != null && cv < d.colorVariants) {
+                for(int colorId = 1; colorId < Engine.maxColorVariants; ++colorId) {
+                    for(int i = 0; i < Engine.carsAmount; ++i) {
+                        var carData = data[i];
+                        if(carData != null && colorId < carData.colorVariants) {
                             // The cast truncates, so requirements run 0, 1, 1, 2, 2, and so on,
                             // shared across all cars and skins. Variant 0 always stays at zero.
-                            d.requirementLevel.colorVariants[cv] = (byte)penality;
-                            penality += 0.5f;
+                            carData.requirementLevel.colorVariants[colorId] = (byte)penality;
+                            penality += Engine.Progress.customisationEveryLevel;
                         }
                     }
                 }

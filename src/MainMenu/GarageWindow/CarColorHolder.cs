@@ -59,7 +59,7 @@ namespace MainMenu.GarageWindow
                 availableColors[i] = oldColors[i];
             }
             for(int i = 0; i < newCCount; ++i) {
-                availableColors[i].SetColor(configuration[i], car.skinId > 3 || car.skin.IsColorVariantUnlocked(level, i));
+                availableColors[i].SetColor(configuration[i], car.skinId > Engine.Progress.unlockableSkins || car.skin.IsColorVariantUnlocked(level, i));
             }
             for(int i = newCCount; i < oldCCount; ++i) {
                 // Destroy is deferred, so removed swatches still count as siblings until the end
