@@ -72,7 +72,7 @@ public class CameraController : MonoBehaviour
     /// Chase camera that stays 2 units behind the horizontal velocity and 1.125 up. It is not
     /// chosen in Begin.
     /// </summary>
-    private class DelayedTailing2 : ICamera
+    private class VelocityTailing : ICamera
     {
         private Renderer target;
         private Transform point;
@@ -82,7 +82,7 @@ public class CameraController : MonoBehaviour
         private const int followSpeedZ = 30;
         private float followSpeed;
 
-        public DelayedTailing2(CameraController camera, Car car)
+        public VelocityTailing(CameraController camera, Car car)
         {
             target = car.Body;
             point = car.CameraPoint;

@@ -23,10 +23,10 @@ public class CarCreator
 
         #region Body
 
-        Transform add = template.models;
+        Transform models = template.models;
 
         Transform body = model.body;
-        body.SetParent(add);
+        body.SetParent(models);
         body.SetAsFirstSibling();
         body.name = "Body";
 
@@ -117,7 +117,7 @@ public class CarCreator
             }
         }
 
-        model.light.Create(add);
+        model.light.Create(models);
         Object.Destroy(model.gameObject);
 
         rb.centerOfMass = Vector3.zero;

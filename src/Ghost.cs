@@ -244,9 +244,9 @@ public class Ghost : MonoBehaviour {
       denominator *= stampDelay;
     }
     
-    int nod = MathUtils.GCD(denominator, (int)decimalPart);
+    int gcd = MathUtils.GCD(denominator, (int)decimalPart);
 
-    denominator /= nod;
+    denominator /= gcd;
 
     // The reduced denominator is the length of the cycle, e.g. 50000 for 0.22222.
     updateDelaysAmount = denominator;

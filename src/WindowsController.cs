@@ -90,7 +90,7 @@ public class WindowsController {
     public void Close(Window window) {
         lastWindow = window.owner;
         window.Close();
-        TryDestroyPage(window);
+        TryDestroyWindow(window);
 
         if (window.Popup)
             blockerController.DisableBlocker();
@@ -134,15 +134,15 @@ public class WindowsController {
             CloseLastOne();
     }
 
-    private void DestroyPage(Window window) {
+    private void DestroyWindow(Window window) {
         KeyValuePair<GameObject, Window> pair = leftWindows.First(kvp => kvp.Value == window);
         leftWindows.Remove(pair.Key);
         UnityEngine.Object.Destroy(window.GameObject);
     }
 
-    private void TryDestroyPage(Window window) {
+    private void TryDestroyWindow(Window window) {
         if (window.Destroyable)
-            DestroyPage(window);
+            DestroyWindow(window);
     }
 
     private void Suspend(Window window) {

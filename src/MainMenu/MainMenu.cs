@@ -477,15 +477,14 @@ namespace MainMenu
             var fields = new GameObject[tiles.Length];
 
             for (int i = 0; i < tiles.Length; i++) {
-                var mapSection = tiles[i];
+                var tile = tiles[i];
 
                 // Locked tiles get no overlay; their slot stays null and Destroy skips it.
-                if (mapSection.Enabled) {
-                    var gameObject = Instantiate(field, mapSection.transform);
-                    var transform = gameObject.transform;
+                if (tile.Enabled) {
+                    var gameObject = Instantiate(field, tile.transform);
                     fields[i] = gameObject;
 
-                    transform.localPosition = startPosition;
+                    gameObject.transform.localPosition = startPosition;
                     action.Invoke(gameObject, i);
                 }
             }
@@ -500,11 +499,11 @@ namespace MainMenu
             // The overlays are kept under the name of the grid that the window holds.
             var name = window.GetComponentInChildren<GridLayoutGroup>(true)?.name;
 
-            if (name == null || !fields.TryGetValue(name, out var fieldPath))
+            if (name == null || !fields.TryGetValue(name, out var windowFields))
                 return;
 
-            foreach (var go in fieldPath)
-                Destroy(go);
+            foreach (var field in windowFields)
+                Destroy(field);
 
             fields.Remove(name);
         }

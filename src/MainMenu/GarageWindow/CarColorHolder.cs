@@ -44,24 +44,24 @@ namespace MainMenu.GarageWindow
         {
             var oldColors = availableColors;
             var configuration = car.skin.colorVariants;
-            var newCCount = configuration.Length;
-            var oldCCount = oldColors.Length;
-            availableColors = new CarColor[newCCount];
+            var newColorCount = configuration.Length;
+            var oldColorCount = oldColors.Length;
+            availableColors = new CarColor[newColorCount];
 
-            var minCount = MathUtils.Min(newCCount, oldCCount);
+            var minCount = MathUtils.Min(newColorCount, oldColorCount);
 
             // Creating first while old ones still exist keeps the sibling order, so GetId matches
             // the variant index.
-            for(int i = oldCCount; i < newCCount; ++i) {
+            for(int i = oldColorCount; i < newColorCount; ++i) {
                 availableColors[i] = CreateColor();
             }
             for(int i = 0; i < minCount; ++i) {
                 availableColors[i] = oldColors[i];
             }
-            for(int i = 0; i < newCCount; ++i) {
+            for(int i = 0; i < newColorCount; ++i) {
                 availableColors[i].SetColor(configuration[i], car.skinId > Engine.Progress.unlockableSkins || car.skin.IsColorVariantUnlocked(level, i));
             }
-            for(int i = newCCount; i < oldCCount; ++i) {
+            for(int i = newColorCount; i < oldColorCount; ++i) {
                 // Destroy is deferred, so removed swatches still count as siblings until the end
                 // of the frame.
                 Destroy(oldColors[i].gameObject);

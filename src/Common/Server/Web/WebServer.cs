@@ -141,45 +141,45 @@ namespace Common.Server.Web
         public class Argument : IArgument
         {
             private readonly string name;
-            private readonly string s;
-            private readonly int i;
+            private readonly string text;
+            private readonly int number;
 
-            public Argument(string name, string s)
+            public Argument(string name, string text)
             {
                 this.name = name;
-                this.s = s;
+                this.text = text;
             }
 
-            public Argument(string name, int i)
+            public Argument(string name, int number)
             {
                 this.name = name;
-                this.i = i;
+                this.number = number;
             }
 
             public void Write(WWWForm form)
             {
-                if (string.IsNullOrEmpty(s))
-                    form.AddField(name, i);
+                if (string.IsNullOrEmpty(text))
+                    form.AddField(name, number);
                 else
-                    form.AddField(name, s);
+                    form.AddField(name, text);
             }
         }
 
         public class ArgumentArray : IArgument
         {
             private readonly string name;
-            private readonly string[] s;
+            private readonly string[] values;
 
-            public ArgumentArray(string name, string[] s)
+            public ArgumentArray(string name, string[] values)
             {
                 this.name = name;
-                this.s = s;
+                this.values = values;
             }
 
             public void Write(WWWForm form)
             {
-                for (var i = 0; i < s.Length; i++)
-                    form.AddField($"{name}{i}", s[i]);
+                for (var i = 0; i < values.Length; i++)
+                    form.AddField($"{name}{i}", values[i]);
             }
         }
 
