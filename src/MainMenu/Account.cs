@@ -112,8 +112,6 @@ namespace MainMenu
 
         IEnumerator ReceiveAwards(int amount)
         {
-            // Reads UI once at coroutine start.
-            var _ = UI;
             for (int i = 0; i < amount; i++) {
                 var award = Info.awards[i];
                 var start = exp.Progress;

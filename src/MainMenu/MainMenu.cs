@@ -113,12 +113,7 @@ namespace MainMenu
             windowsController.Open(mainWindow);
 
             if (Scene.IsFirstScene) {
-                bool shownSomething = false;
-                var version = AppController.Version;
-
-                // shownSomething is always false here, so the prompt depends only on account
-                // existence and run count below 2.
-                if (!VoxelAccount.Exists && AppController.RunId < 2 && !shownSomething)
+                if (!VoxelAccount.Exists && AppController.RunId < 2)
                     ShowLoginWindow();
 
                 Progress.leftDailyRewards = Storage.Get(ByteCell.LeftDailyRewards);
