@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace InputUI {
     /// <summary>
@@ -19,9 +20,9 @@ namespace InputUI {
         const float secondClickDelay = 0.6f, nextClickDelay = 0.3f;
         bool blockade, emptyPage;
         int currentX, currentY;
-        UnityEngine.UI.Image[][] grid;
+        Image[][] grid;
         int rowsAmount;
-        UnityEngine.UI.Image selectedImage;
+        Image selectedImage;
         AxisController horizontal, vertical, submit, cancel;
         Action onCancel;
 
@@ -59,7 +60,7 @@ namespace InputUI {
             currentY = y;
         }
 
-        void SelectImage(UnityEngine.UI.Image image) {
+        void SelectImage(Image image) {
             selectedImage = image;
             FindPosition(image, ref currentX, ref currentY);
         }
@@ -146,7 +147,7 @@ namespace InputUI {
             UpdatePage(newPage);
         }
 
-        public void SwitchImage(UnityEngine.UI.Image image) {
+        public void SwitchImage(Image image) {
             SelectImage(image);
         }
 
@@ -157,7 +158,7 @@ namespace InputUI {
         /// <summary>
         /// Leaves x and y unchanged if the image is not in the grid.
         /// </summary>
-        void FindPosition(UnityEngine.UI.Image image, ref int x, ref int y) {
+        void FindPosition(Image image, ref int x, ref int y) {
             for (int row = 0; row < rowsAmount; row++) {
                 for (int column = 0; column < grid[row].Length; column++) {
                     if (image == grid[row][column]) {
@@ -188,7 +189,7 @@ namespace InputUI {
                 yield break;
             }
 
-            var components = gameObject.GetComponentsInChildren<UnityEngine.UI.Image>();
+            var components = gameObject.GetComponentsInChildren<Image>();
             int length = components.Length;
             var cells = new List<Cell>(length);
 
@@ -223,7 +224,7 @@ namespace InputUI {
             }
 
             rowsAmount = row + 1;
-            grid = new UnityEngine.UI.Image[rowsAmount][];
+            grid = new Image[rowsAmount][];
 
             for (int y = 0; y < rowsAmount; y++) {
                 grid[y] = newCells[y].Select(o => o.image).ToArray();
@@ -270,9 +271,9 @@ namespace InputUI {
 
         class Cell {
             public readonly int posX, posY;
-            public readonly UnityEngine.UI.Image image;
+            public readonly Image image;
 
-            public Cell(UnityEngine.UI.Image image) {
+            public Cell(Image image) {
                 var vector2Int = ((Vector2)image.transform.position).ToVector2Int();
                 posX = vector2Int.x;
                 posY = vector2Int.y;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Common.Server.Web;
 
 namespace Common.Account
@@ -28,7 +29,7 @@ namespace Common.Account
 
         internal static void ResetPassword(Request request, SignUpData data)
         {
-            System.Collections.Generic.List<WebServer.Argument> args = new System.Collections.Generic.List<WebServer.Argument> {
+            List<WebServer.Argument> args = new List<WebServer.Argument> {
                 new WebServer.Argument(User.email, data.email),
                 new WebServer.Argument(User.passwd, data.password),
                 new WebServer.Argument(User.birthDate, data.birthDate)};
@@ -40,7 +41,7 @@ namespace Common.Account
 
         internal static void SignIn(Request request, string email, string password)
         {
-            System.Collections.Generic.List<WebServer.Argument> args = new System.Collections.Generic.List<WebServer.Argument> {
+            List<WebServer.Argument> args = new List<WebServer.Argument> {
                 new WebServer.Argument(User.email, email),
                 new WebServer.Argument(User.passwd, password)};
             args.AddRange(ControlPanel.GetHeader("signIn"));
@@ -52,7 +53,7 @@ namespace Common.Account
 
         internal static void SignUp(Request request, SignUpData data)
         {
-            System.Collections.Generic.List<WebServer.Argument> args = new System.Collections.Generic.List<WebServer.Argument> {
+            List<WebServer.Argument> args = new List<WebServer.Argument> {
                 new WebServer.Argument(User.email, data.email),
                 new WebServer.Argument(User.nick, data.nick),
                 new WebServer.Argument(User.passwd, data.password),
@@ -65,9 +66,9 @@ namespace Common.Account
         /// <summary>
         /// Insert arguments come before select arguments; the order is kept as given.
         /// </summary>
-        private static System.Collections.Generic.List<WebServer.Argument> LocalUserActions()
+        private static List<WebServer.Argument> LocalUserActions()
         {
-            System.Collections.Generic.List<WebServer.Argument> args = new System.Collections.Generic.List<WebServer.Argument>();
+            List<WebServer.Argument> args = new List<WebServer.Argument>();
             args.AddRange(LocalAccount.InsertAccountArguments);
             args.AddRange(LocalAccount.SelectAccountArguments);
             return args;
