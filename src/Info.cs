@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 public static class Info
 {
-    private const int maxSection = 4;
-    private const int maxMaps = 9;
+    private const int maxSection = Engine.Map.sectionAmount;
+    private const int maxMaps = Engine.Map.amount;
 
     public static int map;
     public static int mapType;
